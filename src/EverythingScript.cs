@@ -123,6 +123,8 @@ public class EverythingScript : MonoBehaviour
 
     public void GoMainMenu()
     {
+        // The pause screen stopped time; the loading screen waits on game time.
+        Time.timeScale = 1;
         SceneManager.LoadScene("LoadingScreenToMenu");
     }
 

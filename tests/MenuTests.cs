@@ -6,30 +6,23 @@ using Xunit;
 // The engine stand-in is one static world: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class MenuTests
+public class MenuTests : Play
 {
-    static void Start(string scene, int seed = 1)
-    {
-        Random.InitState(seed);
-        Program.Start(scene);
-    }
-
     [Fact]
     public void J1_MenuSpinsPlaysOneSongThenPlayAndQuit()
     {
         Start("Main Menu");
-        var screen = Program.Step("1");
-        Assert.Single(screen.Split('\n'), l => l.StartsWith("sound Song "));
+        Assert.Single(Screen.Split('\n'), l => l.StartsWith("sound Song "));
         var anchor = GameObject.Find("Head Anchor").transform;
         float yaw = anchor.rotation.eulerAngles.y;
-        Program.Step("60");
+        Run("60");
         Assert.Equal((yaw + 10) % 360, anchor.rotation.eulerAngles.y, 1);
 
-        Program.Step("1 click:PlayGame");
+        Run("1 click:PlayGame");
         Assert.Equal("LoadingScreenToGame", Engine.SceneName);
 
         Start("Main Menu");
-        Assert.EndsWith("quit\n", Program.Step("5 click:QuitGame"));
+        Assert.EndsWith("quit\n", Run("5 click:QuitGame"));
         Assert.True(Engine.QuitRequested);
     }
 
@@ -37,7 +30,6 @@ public class MenuTests
     public void J2_RotatingMenuFarmersFaceTheDuck()
     {
         Start("Main Menu");
-        Program.Step("1");
         var duck = GameObject.Find("Duck").transform.position;
         var farmer = GameObject.Find("Farmer 1").transform;
         var toDuck = (duck - farmer.position).normalized;
@@ -50,17 +42,15 @@ public class MenuTests
     {
         Start("LoadingScreenToGame");
         var dots = GameObject.Find("Dots").GetComponent<TextMeshProUGUI>();
-        Program.Step("1");
         Assert.Equal("", dots.text);
-        var seen = Enumerable.Range(0, 4).Select(_ => { Program.Step("30"); return dots.text; }).ToList();
+        var seen = Enumerable.Range(0, 4).Select(_ => { Run("30"); return dots.text; }).ToList();
         Assert.Equal(new[] { ".", "..", "...", "" }, seen);
-        Program.Step("130");
+        Run("130");
         Assert.Equal("Main Scene", Engine.SceneName);
 
         Start("LoadingScreenToMenu");
-        Program.Step("1");
         Assert.Equal("LoadingScreenToMenu", Engine.SceneName);
-        Program.Step("240");
+        Run("240");
         Assert.Equal("Main Menu", Engine.SceneName);
     }
 }

@@ -55,6 +55,7 @@ namespace UnityEngine
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var copy = CopyTree(source, map);
+            copy.name += "(Clone)";
             foreach (var pair in map)
                 if (pair.Key is Component from && from is not Transform) Serializer.CopyFields(from, (Component)pair.Value, map);
             copy.transform.SetParent(parent, false);
