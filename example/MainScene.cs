@@ -1,8 +1,10 @@
 // The host's part: "Main Scene", with the hierarchy that the scripts' fixed child paths need.
 // Placeholders only: empty objects, box colliders, and texts and images for the UI.
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
@@ -127,7 +129,80 @@ public static partial class Scenes
             standingShootingGunPriority = 2, aimingGunPriority = 1, duckFootstep = new AudioClip("Duck Step"),
             feetAudioSrc = feet.AddComponent<AudioSource>(),
         });
-        Add<GameObjects>(gameObjects, new { roundText, secondsBetweenRounds = 10, firstRoundSpawnAmount = 3, roundOverride = new[] { 0 } });
+
+        // Nine spawn points in front of where the camera starts: five near, four far.
+        var enemiesEmpty = Obj("Enemies", gameObjects);
+        for (int point = 0; point < 9; point++)
+            Obj($"Spawn Point {point}", enemiesEmpty, point < 5 ? new Vector3(point * 4 - 8, 0, 12) : new Vector3((point - 5) * 6 - 9, 0, 20));
+
+        var ammoStash = GameObject.Prefab("Ammo Stash");
+        Add<BoxCollider>(ammoStash, new { isTrigger = true });
+        Obj("Ammo Box", ammoStash).AddComponent<MeshRenderer>();
+        Add<AmmoStash>(ammoStash, new { plusAmmoAmount = 30 });
+
+        var bonus = GameObject.Prefab("Bonus");
+        Add<BoxCollider>(bonus, new { isTrigger = true });
+        Obj("Bonus Base", bonus);
+        Obj("Pickup Particles", bonus, active: false).AddComponent<ParticleSystem>();
+        var renders = new GameObject[4];
+        foreach (var (kind, i) in new[] { "Max Ammo", "Medkit", "Insta Kill", "Double Points" }.Select((kind, i) => (kind, i)))
+        {
+            renders[i] = Obj(kind, bonus, active: false);
+            renders[i].AddComponent<MeshRenderer>();
+        }
+        Add<BonusesScript>(bonus, new { lifetime = 30, bonusesAmount = 3, bonusesRenders = renders });
+
+        Add<GameObjects>(gameObjects, new
+        {
+            roundText, farmerPrefab = Farmer("Farmer", bonus, ammoStash), farmerSPrefab = Farmer("FarmerS", bonus, ammoStash), enemiesEmpty,
+            secondsBetweenRounds = 10, firstRoundSpawnAmount = 3, roundOverride = new[] { 0 },
+        });
+    }
+
+    /// <summary>A farmer prefab: model with the hit boxes at the depths the scripts climb, health bar, feet and voice.</summary>
+    static GameObject Farmer(string name, GameObject bonus, GameObject ammoStash)
+    {
+        var farmer = GameObject.Prefab(name);
+        var model = Obj("Model", farmer);
+        Add<Animator>(model, new
+        {
+            clips = new List<AnimationClip>
+            {
+                new AnimationClip("IsDead", 1.5f, false, 0, new AnimationEvent(1.5f, "FarmerDeath")),
+                new AnimationClip("Win", 2f, true, 0),
+                new AnimationClip("Attacking", 1.2f, true, 0, new AnimationEvent(0.4f, "StartMeleeAttack"), new AnimationEvent(0.8f, "FinishMeleeAttack")),
+                new AnimationClip("Running", 0.6f, true, 0, new AnimationEvent(0.3f, "FarmerStep")),
+            },
+        });
+        model.AddComponent<AnimationEventHandler>();
+        var hips = Obj("Hips", Obj("Armature", model), new Vector3(0, 0.9f, 0));
+        var spine = HitBox("Spine", hips, new Vector3(0, 0.35f, 0), "HB Body", new Vector3(0.5f, 0.7f, 0.3f));
+        var chest = Obj("Chest", spine, new Vector3(0, 0.3f, 0));
+        HitBox("Head", Obj("Neck", chest, new Vector3(0, 0.15f, 0)), new Vector3(0, 0.1f, 0), "HB Head", new Vector3(0.3f, 0.3f, 0.3f));
+        foreach (var (side, x) in new[] { ("Left", -1), ("Right", 1) })
+        {
+            var upperArm = Obj($"Upper Arm {side}", Obj($"Shoulder {side}", chest, new Vector3(0.35f * x, 0, 0)), new Vector3(0, -0.15f, 0));
+            HitBox($"Forearm {side}", upperArm, new Vector3(0, -0.3f, 0), $"HB {side} Arm", new Vector3(0.15f, 0.5f, 0.15f));
+            HitBox($"Shin {side}", Obj($"Thigh {side}", hips, new Vector3(0.13f * x, 0, 0)), new Vector3(0, -0.45f, 0), $"HB {side} Leg", new Vector3(0.2f, 0.9f, 0.2f));
+        }
+        var healthBar = Obj("Health Bar", farmer, new Vector3(0, 2.2f, 0), active: false);
+        Obj("Green Bar", healthBar).transform.localScale = new Vector3(0.5f, 0.1f, 0.02f);
+        farmer.AddComponent<NavMeshAgent>();
+        Add<FarmerType1>(farmer, new
+        {
+            ammoStashDropChanceOneInNum = 4, bonusDropChanceOneInNum = 10, Bonus = bonus, ammoStash, defaultHealth = 100, damage = 10,
+            speedMin = 1.5, speedMax = 2.5, attackDistance = 1.5, feetSrc = Obj("Farmer Feet", farmer).AddComponent<AudioSource>(),
+            headSrc = Obj("Farmer Voice", farmer).AddComponent<AudioSource>(), footsteps = new[] { new AudioClip("Farmer Step") },
+            attacks = new[] { new AudioClip("Farmer Attack") },
+        });
+        return farmer;
+    }
+
+    static GameObject HitBox(string name, GameObject parent, Vector3 at, string tag, Vector3 size)
+    {
+        var box = Obj(name, parent, at, tag);
+        Add<BoxCollider>(box, new { size });
+        return box;
     }
 
     /// <summary>A gun lying on the ground: the pick-up trigger, and the model that its ground check starts from.</summary>

@@ -76,6 +76,16 @@ public static class Program
             float pitch = angles.x > 180 ? angles.x - 360 : angles.x;
             screen.AppendLine(FormattableString.Invariant(
                 $"camera {t.position} yaw {angles.y:F1} pitch {pitch:F1} fov {camera.fieldOfView:F0}{(t.up.y < 0 ? " upside down" : "")}"));
+            // What the camera sees: the animated characters in its view, and what lies under the crosshair.
+            foreach (var body in objects.Where(o => o.GetComponent<Animator>() != null && o.transform.parent != null))
+            {
+                var way = t.InverseTransformPoint(body.transform.position);
+                float turn = MathF.Atan2(way.x, way.z) * Mathf.Rad2Deg;
+                if (way.z > 0 && MathF.Abs(turn) < camera.fieldOfView)
+                    screen.AppendLine(FormattableString.Invariant($"seen {body.transform.parent.name} {way.magnitude:F1} m, {MathF.Abs(turn):F1} {(turn < 0 ? "left" : "right")}"));
+            }
+            var hit = Physics.RaycastAll(t.position, t.forward, 1000).FirstOrDefault();
+            if (hit.collider != null) screen.AppendLine(FormattableString.Invariant($"crosshair {hit.collider.name} [{hit.collider.tag}] {hit.distance:F1} m"));
         }
         screen.AppendLine($"cursor {(Cursor.visible ? "visible" : "hidden")}, {Cursor.lockState.ToString().ToLower()}");
         var profile = objects.Select(o => o.GetComponent<Volume>()).FirstOrDefault(v => v != null && v.enabled)?.profile;

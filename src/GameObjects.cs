@@ -32,10 +32,10 @@ public class GameObjects : MonoBehaviour
     public int[] roundOverride;
     public bool spawningFarmers = true;
     /// <summary>
-    /// Starts at 1, not 0, so a round cannot count as cleared before something else lowers it;
-    /// SpawnFarmer only ever raises it.
+    /// Farmers alive: SpawnFarmer adds one for each farmer and each farmer's death takes one away,
+    /// so it is back at 0 once the whole round is killed.
     /// </summary>
-    public int spawnedFarmers = 1;
+    public int spawnedFarmers = 0;
     private bool startedRound = true;
     private bool ongoingRound;
     private bool finishedRound;

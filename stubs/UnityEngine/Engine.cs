@@ -49,13 +49,12 @@ namespace UnityEngine
 
         internal static void RequestScene(string name) { pendingScene = name; }
 
-        /// <summary>One frame: physics, Start, Update, animation, coroutines, then destroys and scene loads.</summary>
+        /// <summary>One frame: Start, physics, Update, animation, coroutines, then destroys and scene loads.</summary>
         public static void Frame()
         {
             frameCount++;
             Time.deltaTime = FrameSeconds * Time.timeScale;
             Time.exactTime += Time.deltaTime;
-            if (Time.deltaTime > 0) Physics.Step();
 
             var behaviours = SceneObjects().SelectMany(o => o.components).OfType<Behaviour>().ToList();
             foreach (var b in behaviours.Where(b => !b.started && b.enabled && Live(b)))
@@ -63,6 +62,7 @@ namespace UnityEngine
                 b.started = true;
                 Send(b, "Start");
             }
+            if (Time.deltaTime > 0) Physics.Step();
             foreach (var b in behaviours.Where(b => b.started)) if (b.enabled && Live(b)) Send(b, "Update");
             foreach (var b in behaviours)
                 if (b.enabled && Live(b)) (b as ISteppable)?.Step(Time.deltaTime);
