@@ -111,11 +111,21 @@ public static partial class Scenes
         Add<BoxCollider>(clue, new { isTrigger = true, size = new Vector3(2, 2, 2) });
         clue.AddComponent<ClueScript>();
 
+        // The secret targets, four levels below EverythingScript, on an arc behind where the camera starts.
+        var barn = Obj("Barn", Obj("Farm", Obj("Targets", everything)));
+        var targets = new[] { 0, 20, -20, 40, -40 }.Select((angle, i) =>
+        {
+            var target = Obj($"L{i + 1}", barn, Quaternion.Euler(0, angle, 0) * new Vector3(0, 1.1f, -10));
+            target.AddComponent<BoxCollider>();
+            return target;
+        }).ToArray();
+
         var plyrCtrl = controller.AddComponent<PlyrCtrl>();
         var everythingScript = Add<EverythingScript>(everything, new
         {
             gameObjectsEmpty = gameObjects, normalCanvas, pauseCanvas, deathCanvas, plyrCtrl, plyrCharControl = charController,
-            plyrSkinnedMeshRenderer = skin, clueText, versionText,
+            plyrSkinnedMeshRenderer = skin, lOne = targets[0], lTwo = targets[1], lThree = targets[2], lFour = targets[3],
+            lFive = targets[4], clueText, versionText,
         });
         Set(plyrCtrl, new
         {

@@ -59,7 +59,7 @@ public abstract class Play
     protected static T GetField<T>(object target, string name) =>
         (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
-    /// <summary>Turns the view with the mouse, a frame at a time, until the crosshair is on the point (mouse sensitivity 2).</summary>
+    /// <summary>Turns the view with the mouse, a frame at a time, until the crosshair is on the point (mouse sensitivity 2, inverted upside down).</summary>
     protected void AimAt(Vector3 point)
     {
         for (int i = 0; i < 10; i++)
@@ -69,7 +69,8 @@ public abstract class Play
             float turn = (Yaw(wanted) - Yaw(now) + 540) % 360 - 180;
             float tilt = (MathF.Asin(wanted.y) - MathF.Asin(now.y)) * Mathf.Rad2Deg;
             if (MathF.Abs(turn) + MathF.Abs(tilt) < 0.1f) return;
-            Run(FormattableString.Invariant($"1 MouseX={turn / 2} MouseY={tilt / 2}"));
+            float sign = Player.isNormal ? 0.5f : -0.5f;
+            Run(FormattableString.Invariant($"1 MouseX={turn * sign} MouseY={tilt * sign}"));
         }
     }
 
