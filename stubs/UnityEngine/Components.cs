@@ -48,7 +48,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { values[name] = value; }
         public void SetTrigger(string name) { triggers.Add(name); }
         public bool GetBool(string name) => values.TryGetValue(name, out var v) && v != 0;
-        public int GetInteger(string name) => values.TryGetValue(name, out var v) ? v : 0;
 
         void Engine.ISteppable.Step(float deltaTime)
         {

@@ -33,7 +33,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => (N.Vector3)a - (N.Vector3)b;
         public static Vector3 operator -(Vector3 a) => -(N.Vector3)a;
         public static Vector3 operator *(Vector3 a, float d) => (N.Vector3)a * d;
-        public static Vector3 operator *(float d, Vector3 a) => (N.Vector3)a * d;
         public static Vector3 operator /(Vector3 a, float d) => (N.Vector3)a / d;
 
         // Unity compares vectors approximately.
