@@ -81,7 +81,7 @@ namespace UnityEngine
 
         internal interface ISteppable { void Step(float deltaTime); }
 
-        static bool Live(Component c) => !c.destroyed && c.gameObject.activeInHierarchy;
+        internal static bool Live(Component c) => !c.destroyed && c.gameObject.activeInHierarchy;
 
         internal static bool InScene(GameObject o)
         {

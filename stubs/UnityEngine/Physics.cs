@@ -13,7 +13,7 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
-        internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
+        internal bool Live => enabled && Engine.Live(this);
 
         /// <summary>The world-space box that holds the collider.</summary>
         internal virtual (N.Vector3 min, N.Vector3 max) Bounds() => (transform.position, transform.position);
