@@ -27,9 +27,7 @@ public class AmmoShop : MonoBehaviour
                 setCanvAct = true;
             }
 
-            // GetKey is true on every frame the key is held, so holding F inside the trigger can
-            // buy several tiers in quick succession.
-            if (Input.GetKey(KeyCode.F))
+            if (Input.GetKeyDown(KeyCode.F))
             {
                 // Score must be strictly greater than the cost, so a score equal to the price
                 // cannot buy. The else-if chain checks the tiers in order, so only one purchase

@@ -132,6 +132,11 @@ public class PlayerTests : Play
         Player.score = 501;
         Run("1 F", "1");
         Assert.Equal((30, 1f), (Gun.roundsLeft, Player.score));
+
+        Gun.ammoLeft = 150;
+        Player.score = 2000;
+        Run("1", "6 F", "1");
+        Assert.Equal(1250f, Player.score);
     }
 
     [Fact]
