@@ -145,9 +145,6 @@ public class BonusesScript : MonoBehaviour
                     {
                         gunScript.ammoLeft = gunScript.startAmmo;
                     }
-                    // Sets the reserve to startAmmo unconditionally, which also lowers a reserve
-                    // that was above it.
-                    gunScript.ammoLeft = gunScript.startAmmo;
                     gunScript.magIsOut = false;
                     gunScript.outOfAmmo = false;
                 }

@@ -151,6 +151,10 @@ public class FarmerTests : Play
         Drop(1, PlayerBody.position);
         Run("1");
         Assert.Equal((30, 120), (Gun.roundsLeft, Gun.ammoLeft));
+        Gun.ammoLeft = 150;
+        Drop(1, PlayerBody.position);
+        Run("1");
+        Assert.Equal(150, Gun.ammoLeft);
         Player.currentHealth = 60;
         Drop(2, PlayerBody.position);
         Run("1");
