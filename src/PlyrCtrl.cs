@@ -762,8 +762,8 @@ public class PlyrCtrl : MonoBehaviour
 
     private void LookingDirection()
     {
-        // Each hit's tag decides the flag. A default-tagged hit resets it, so the result reflects
-        // the last hit in the array. RaycastAll does not return hits in any guaranteed order.
+        // The flag is set when any hit on the view's ray is a hit box, whatever else the ray hits;
+        // RaycastAll does not return hits in any guaranteed order.
         lookingAtFarmers = false;
         currentLookDirection = Physics.RaycastAll(playerCamera.transform.position, playerCamera.transform.forward, 1000);
 
@@ -847,7 +847,6 @@ public class PlyrCtrl : MonoBehaviour
                         { }
                         continue;
                     default:
-                        lookingAtFarmers = false;
                         continue;
                 }
             }

@@ -66,6 +66,9 @@ public class FarmerTests : Play
         Assert.True(farmer.healthBarEmpty.activeSelf);
         Run("1 MouseX=30", "1");
         Assert.False(farmer.healthBarEmpty.activeSelf);
+        AimAt(Part(farmer.transform, "HB Left Leg").position);
+        Run("1");
+        Assert.True(farmer.healthBarEmpty.activeSelf);
 
         SetField(farmer, "ammoStashDropChanceOneInNum", 1000000);
         SetField(farmer, "bonusDropChanceOneInNum", 1);
