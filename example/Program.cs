@@ -81,10 +81,10 @@ public static class Program
             {
                 var way = t.InverseTransformPoint(body.transform.position);
                 float turn = MathF.Atan2(way.x, way.z) * Mathf.Rad2Deg;
+                if (way.z <= 0 || MathF.Abs(turn) >= camera.fieldOfView) continue;
                 var bar = body.transform.parent.GetComponent<FarmerType1>()?.healthBarEmpty;
-                if (way.z > 0 && MathF.Abs(turn) < camera.fieldOfView)
-                    screen.AppendLine(FormattableString.Invariant($"seen {body.transform.parent.name} {way.magnitude:F1} m, {MathF.Abs(turn):F1} {(turn < 0 ? "left" : "right")}")
-                        + (bar != null && bar.activeSelf ? FormattableString.Invariant($", health bar {bar.transform.GetChild(0).localScale.x:F2}") : ""));
+                screen.AppendLine(FormattableString.Invariant($"seen {body.transform.parent.name} {way.magnitude:F1} m, {MathF.Abs(turn):F1} {(turn < 0 ? "left" : "right")}")
+                    + (bar != null && bar.activeSelf ? FormattableString.Invariant($", health bar {bar.transform.GetChild(0).localScale.x:F2}") : ""));
             }
             var hit = Physics.RaycastAll(t.position, t.forward, 1000).FirstOrDefault();
             if (hit.collider != null) screen.AppendLine(FormattableString.Invariant($"crosshair {hit.collider.name} [{hit.collider.tag}] {hit.distance:F1} m"));
