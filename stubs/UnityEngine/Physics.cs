@@ -152,8 +152,11 @@ namespace UnityEngine
             var colliders = Colliders().ToList();
             var now = new HashSet<(Collider, Collider)>();
             foreach (var body in colliders.OfType<CharacterController>())
+            {
+                var bounds = body.Bounds();
                 foreach (var trigger in colliders.Where(c => c.isTrigger && c != body))
-                    if (Overlap(trigger.Bounds(), body.Bounds())) now.Add((trigger, body));
+                    if (Overlap(trigger.Bounds(), bounds)) now.Add((trigger, body));
+            }
             foreach (var pair in touching.Where(p => !now.Contains(p) && p.trigger.Live && p.body.Live).ToList())
                 Message(pair, "OnTriggerExit");
             foreach (var pair in now) Message(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
