@@ -171,6 +171,7 @@ public class GunShooting : MonoBehaviour
         {
             yield return new WaitForSeconds(1);
             Destroy(instance.gameObject);
+            yield break;
         }
     }
     void BloodEffectSpawn(RaycastHit hitLimb)
@@ -252,9 +253,10 @@ public class GunShooting : MonoBehaviour
                 desiredBulletSpread = GetRandomizedVector(hipFirePrecison);
             }
             
-            // RaycastAll returns hits in no guaranteed order, so the first matching tag in the
-            // array, not the nearest, takes the shot; each branch breaks after one hit.
+            // RaycastAll returns hits in no guaranteed order, so they are sorted nearest first: the
+            // nearest hit box takes the shot, and each branch breaks after one hit.
             RaycastHit[] raycastHit = Physics.RaycastAll(bulletSpawn, (targetDirection.transform.forward + desiredBulletSpread).normalized, range);
+            System.Array.Sort(raycastHit, (a, b) => a.distance.CompareTo(b.distance));
             Debug.DrawRay(bulletSpawn, (targetDirection.transform.forward + desiredBulletSpread).normalized, Color.red, 10);
             for (int x = 0; x < raycastHit.Length; x++)
             {
@@ -451,6 +453,12 @@ public class GunShooting : MonoBehaviour
                         {
                             fee = true;
                         }
+                    }
+                    // Any other solid collider, such as a wall, stops the bullet; triggers and the
+                    // player's own body do not.
+                    if (!raycastHit[x].collider.isTrigger && raycastHit[x].collider.gameObject.tag != "Player")
+                    {
+                        break;
                     }
                 }
             }

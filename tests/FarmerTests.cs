@@ -98,6 +98,16 @@ public class FarmerTests : Play
         }
         Assert.NotNull(GameObject.Find("Blood(Clone)"));
 
+        // A wall between the gun and the farmer stops the shot.
+        farmer.currentHealth = 1000;
+        var body = Part(farmer.transform, "HB Body");
+        AimAt(body.position);
+        var wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().transform.position = (GameObject.Find("Camera").transform.position + body.position) / 2;
+        Run("1 Aim Fire", "7");
+        Assert.Equal(1000f, farmer.currentHealth);
+        Object.Destroy(wall);
+
         farmer.currentHealth = 20;
         ShootAt(farmer, "HB Body");
         Assert.Equal((1, 150f), (Player.farmersKilled, Player.score));
