@@ -97,7 +97,8 @@ public class GameObjects : MonoBehaviour
                 StopAllCoroutines();
             }
             ongoingRound = true;
-            // A round listed in roundOverride spawns nothing when it is hit first; with an empty
+            // A round listed in roundOverride spawns nothing and counts as fully spawned, so it ends
+            // at once; a farmer spawns only once the whole list is checked. With an empty
             // roundOverride the loop body never runs and no farmer ever spawns.
             for (int x = 0; x < roundOverride.Length; ++x)
             {
@@ -106,9 +107,10 @@ public class GameObjects : MonoBehaviour
                 if (waitedForFarmer && currFarmSpawns < firstRoundSpawnAmount * spawnAmountMult && currentRound == roundOverride[x])
                 {
                     Debug.Log("override");
+                    currFarmSpawns = firstRoundSpawnAmount * spawnAmountMult;
                     break;
                 }
-                else if (waitedForFarmer && currFarmSpawns < firstRoundSpawnAmount * spawnAmountMult && roundOverride[x] != currentRound)
+                else if (waitedForFarmer && currFarmSpawns < firstRoundSpawnAmount * spawnAmountMult && roundOverride[x] != currentRound && x == roundOverride.Length - 1)
                 {
                     StopAllCoroutines();
                     waitedForFarmer = false;

@@ -24,6 +24,7 @@ public class FarmerTests : Play
         Start();
         PickUpGun();
         var rounds = Rounds;
+        rounds.roundOverride = new[] { 0, 2 };
         int quota = rounds.firstRoundSpawnAmount * rounds.spawnAmountMult;
         RunUntil(() =>
         {
@@ -36,8 +37,12 @@ public class FarmerTests : Play
         Run("70");
         Assert.True(Shows("text Round Text: \"2\""));
 
+        // Round 2 is listed in roundOverride: it spawns no farmer and ends, and round 3 follows.
         Run("600");
         Assert.Equal(2, rounds.currentRound);
+        Assert.Empty(Farmers());
+        Run("600");
+        Assert.Equal(3, rounds.currentRound);
         quota = rounds.firstRoundSpawnAmount * rounds.spawnAmountMult;
         RunUntil(() => rounds.currFarmSpawns == quota, "60");
         Assert.Equal(quota, Farmers().Count);
