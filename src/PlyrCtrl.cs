@@ -584,7 +584,7 @@ public class PlyrCtrl : MonoBehaviour
 
             if (stopAim)
             {
-                isUsingWeapon = false;
+                isUsingWeapon = isShooting;
                 isAiming = false;
                 playerCamera.GetComponent<Camera>().fieldOfView = playerFieldOfView;
             }
@@ -663,6 +663,9 @@ public class PlyrCtrl : MonoBehaviour
                 // The held gun is flagged for removal rather than destroyed here. GunShooting
                 // handles its own teardown.
                 gunShootingScript.gettingDestroyed = true;
+                // Firing and aiming end with the gun, as releasing their buttons would end them.
+                Shooting(false, true);
+                Aiming(false, true);
 
                 hasGun = false;
             }
@@ -678,6 +681,9 @@ public class PlyrCtrl : MonoBehaviour
                 died = true;
                 PickableItem groundItem = GameObject.Instantiate(groundGun, playerPosition, duckObject.transform.localRotation, groundGunParent).GetComponent<PickableItem>();
                 gunShootingScript.gettingDestroyed = true;
+                // Firing and aiming end with the gun, as releasing their buttons would end them.
+                Shooting(false, true);
+                Aiming(false, true);
 
                 hasGun = false;
             }
@@ -746,7 +752,10 @@ public class PlyrCtrl : MonoBehaviour
                 StopCoroutine(automaticShooting());
 
 
-                currSpeed = defaulSpeed;
+                if (!isReloading)
+                {
+                    currSpeed = defaulSpeed;
+                }
 
                 {
                     if (!isAiming && !isReloading)
@@ -995,6 +1004,7 @@ public class PlyrCtrl : MonoBehaviour
         {
             yield return new WaitForSeconds(1f);
             Destroy(instance.gameObject);
+            yield break;
         }
     }
 

@@ -71,6 +71,9 @@ public class PlayerTests : Play
         Run("1", "1");
         Assert.Equal(60, Camera.fieldOfView);
         Assert.False(Player.animator.GetBool("Aiming"));
+        Run("1 Aim", "1 Aim G", "1");
+        Assert.Equal(60, Camera.fieldOfView);
+        Assert.False(Player.isAiming);
     }
 
     [Fact]
@@ -110,6 +113,11 @@ public class PlayerTests : Play
         Assert.True(Shows("text Pick Up Text"));
         Run("1 F", "1");
         Assert.Equal((25, 120), (Gun.roundsLeft, Gun.ammoLeft));
+        Run("10 Fire", "1 Fire G", "1");
+        int shots = Player.shotsFiredNum;
+        Run("30");
+        Assert.Equal(shots, Player.shotsFiredNum);
+        Assert.False(Player.isShooting);
     }
 
     [Fact]
