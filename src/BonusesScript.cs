@@ -172,8 +172,9 @@ public class BonusesScript : MonoBehaviour
                 plyrCtrl.startedInstaKill = true;
             }
 
-            // Nothing disables the collider, so touching the bonus again before it is destroyed
-            // applies the effect again.
+            // The collider is disabled, so touching the bonus again before it is destroyed does not
+            // apply the effect again.
+            GetComponent<Collider>().enabled = false;
             StartCoroutine(DestroySelf());
         } 
     }

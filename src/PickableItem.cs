@@ -79,6 +79,7 @@ public class PickableItem : MonoBehaviour
             if (hits[x].collider.tag == "Ground")
             {
                 isOnGround = true;
+                verticalVelocity = 0;
                 break;
             }
             else
@@ -88,8 +89,8 @@ public class PickableItem : MonoBehaviour
         }
         if (isOnGround == false)
         {
-            // Velocity builds up while airborne and is never reset on landing, so a later fall
-            // resumes from the old speed.
+            // Velocity builds up while airborne and is reset on landing, so a later fall starts
+            // from rest.
             verticalVelocity += (gravity) * Time.deltaTime;
             verticalMovement = transform.up * verticalVelocity * Time.deltaTime;
             transform.Translate(verticalMovement);
@@ -113,13 +114,20 @@ public class PickableItem : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Only the latest collider is kept, so a second one entering replaces the player.
-        currentOther = other;
+        // Only the player is kept, so another collider entering does not replace it.
+        if (other.gameObject.tag == "Player")
+        {
+            currentOther = other;
+        }
     }
 
     private void OnTriggerExit(Collider other)
     {
-        // Any collider leaving clears currentOther, even if it is not the player.
+        // Only the kept collider leaving hides the prompt and clears currentOther.
+        if (other != currentOther)
+        {
+            return;
+        }
         tmpPickUpText.gameObject.SetActive(false);
         currentOther = null;
     }
